@@ -1,0 +1,11 @@
+[System.Serializable]
+public class GameInfo
+{
+
+    public float dataVersion;
+    public string consciousness;
+
+    public GameInfo()
+    {
+    }
+}
