@@ -245,7 +245,7 @@ public class LandingController : MonoBehaviour {
 			BillingResult billingResult = result as BillingResult;
 			id = billingResult.Purchase.SKU;
 			Product product = data.GetProductById(id);
-			if(product.type == EProductTypes.NoAds){
+			if(product.type == (int)EProductTypes.NoAds){
 				UIBlocker.Instance.BlockUI(false);
 				data.playerData.showAds = false;
 				data.Save();
@@ -271,7 +271,7 @@ public class LandingController : MonoBehaviour {
 			BillingResult billingResult = result as BillingResult;
 			id = billingResult.Purchase.SKU;
 			Product product = data.GetProductById(id);
-			if(product.type == EProductTypes.NoAds){
+			if(product.type == (int)EProductTypes.NoAds){
 				UIBlocker.Instance.BlockUI(false);
 				GoogleAnalyticsSingletone.Instance.LogEvent(new EventHitBuilder().SetEventCategory("MAIN").SetEventAction("NoAds Purchase Faild"));
 				Analytics.CustomEvent("NoAds Purchase Faild", new Dictionary<string, object>(){
@@ -296,7 +296,7 @@ public class LandingController : MonoBehaviour {
 			Product product = data.GetProductById(id);
 			//NoAds
 			try{
-				if(product.type == EProductTypes.NoAds){
+				if(product.type == (int)EProductTypes.NoAds){
 					data.playerData.showAds = false;
 					NoAdsButton.gameObject.SetActive(false);
 					data.SavePlayerData();
@@ -306,7 +306,7 @@ public class LandingController : MonoBehaviour {
 				Debug.LogError(e);
 			}
 			try{
-				if(product.type == EProductTypes.Consume){
+				if(product.type == (int)EProductTypes.Consume){
 					IAPManager.Instance.ConsumeProduct(product.id);
 				}
 			}catch(System.Exception e){

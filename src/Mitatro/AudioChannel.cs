@@ -1,0 +1,8 @@
+namespace Mitatro
+{
+	public class AudioChannel
+	{
+		public ESoundChannel type;
+		public bool mute;
+	}
+}

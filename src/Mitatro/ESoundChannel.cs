@@ -1,0 +1,8 @@
+namespace Mitatro
+{
+	public enum ESoundChannel
+	{
+		Music,
+		FX
+	}
+}

@@ -1,0 +1,12 @@
+// Stand-in for Unity Analytics (UnityEngine.Analytics): custom events are logged.
+using System.Collections.Generic;
+using System.Linq;
+
+namespace UnityEngine.Analytics {
+	public static class Analytics {
+		public static void CustomEvent(string customEventName, IDictionary<string, object> eventData) {
+			string data = eventData == null ? "" : string.Join(", ", eventData.Select(p => p.Key + ": " + p.Value));
+			Debug.Log("Analytics: " + customEventName + " {" + data + "}");
+		}
+	}
+}
