@@ -54,7 +54,7 @@ public class CharacterPart
     {
         XmlDocument doc = new XmlDocument();
 
-        XmlNode xmlCharacterPart = doc.CreateElement("characterPart");
+        XmlNode xmlCharacterPart = doc.CreateElement("character_part");
 
         XmlAttribute xmlPartX = doc.CreateAttribute("x");
         xmlPartX.Value = part.x.ToString();

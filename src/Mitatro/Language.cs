@@ -40,7 +40,7 @@ namespace Mitatro {
 
 			XmlNode languageNode = doc.CreateElement ("language");
 
-			XmlAttribute languageCodeAttribute = doc.CreateAttribute ("languageCode");
+			XmlAttribute languageCodeAttribute = doc.CreateAttribute ("code");
 			languageCodeAttribute.Value = language.code;
 
 			languageNode.Attributes.Append (languageCodeAttribute);
