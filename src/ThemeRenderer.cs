@@ -284,7 +284,7 @@ public class ThemeRenderer : MonoBehaviour
                 drawList.Add(objects[j]);
             }
         }
-        int rand = Random.Range(0, drawList.Count - 1);
+        int rand = Random.Range(0, drawList.Count);
 
         return drawList[rand];
     }
