@@ -99,9 +99,9 @@ public class PlayerData
             userData.lives = System.Convert.ToInt16(playerData.Attributes["lives"].Value);
         }
 
-        if (playerData["currentLanguage"] != null)
+        if (playerData["language"] != null)
         {
-            userData.currentLanguage = Language.serialize(playerData["currentLanguage"]);
+            userData.currentLanguage = Language.serialize(playerData["language"]);
         }
 
         XmlNode xmlAchievements = playerData["achievements"] ?? playerData["playerAchievements"];
