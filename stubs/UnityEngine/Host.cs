@@ -123,7 +123,12 @@ namespace UnityEngine
 			GameObject go = obj as GameObject;
 			if (go == null)
 			{
-				Component c = (Component)obj;
+				Component c = obj as Component;
+				if (c == null)
+				{
+					obj.destroyed = true;
+					return;
+				}
 				if (c.awoken && c is Behaviour b && b.enabled && c.gameObject.activeInHierarchy)
 					Send(c, "OnDisable");
 				if (c.awoken)

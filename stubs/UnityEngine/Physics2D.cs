@@ -25,12 +25,12 @@ namespace UnityEngine
 
 		internal void Solve(float dt)
 		{
-			if (solvedFrame == Time.frameCount)
+			if (solvedFrame == Time.frameCount || !Moving)
 				return;
 			solvedFrame = Time.frameCount;
 			lastPosition = transform.position;
-			foreach (HingeJoint2D joint in gameObject.components.ToArray())
-				if (joint != null && joint.enabled && joint.connectedBody != null)
+			foreach (Component c in gameObject.components.ToArray())
+				if (c is HingeJoint2D joint && joint.enabled && joint.connectedBody != null)
 				{
 					joint.connectedBody.Solve(dt);
 					transform.position = joint.connectedBody.transform.position + joint.offset;
