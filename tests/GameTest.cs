@@ -3,7 +3,9 @@ using System.Collections;
 using System.IO;
 using System.Reflection;
 using UnityEngine;
+using Object = UnityEngine.Object;
 using UnityEngine.SceneManagement;
+using UnityEngine.UI;
 using Xunit;
 
 [assembly: CollectionBehavior(DisableTestParallelization = true)]
@@ -47,6 +49,21 @@ public abstract class GameTest : IDisposable
 		Scenes.Register();
 		SceneManager.LoadScene("Entry");
 		Frames(5f);
+	}
+
+	// The active button named NAME or PARENT/NAME.
+	protected static Button Find(string path)
+	{
+		foreach (Button b in Object.FindObjectsOfType<Button>())
+			if (b.name == path || b.transform.parent != null && b.transform.parent.name + "/" + b.name == path)
+				return b;
+		throw new InvalidOperationException("no active button " + path);
+	}
+
+	protected static void Click(string path, float seconds = 1.5f)
+	{
+		Find(path).onClick.Invoke();
+		Frames(seconds);
 	}
 
 	protected static string StreamingAssets { get { return Path.Combine(AppContext.BaseDirectory, "StreamingAssets"); } }
