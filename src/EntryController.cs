@@ -211,7 +211,7 @@ public class EntryController : MonoBehaviour {
 
 	private void OnThemeLoaded(Theme theme){
 		
-		AssetsPreloader.Instance.preloadAssets(new List<string> { "file://"+ Application.streamingAssetsPath +"/Assets/MainMenu.png", "file://"+ Application.streamingAssetsPath +"/Assets/Logo.png" }, this.OnAditionalAssetsLoaded);
+		AssetsPreloader.Instance.preloadAssets(new List<string> { Application.streamingAssetsPath +"/Assets/MainMenu.png", Application.streamingAssetsPath +"/Assets/Logo.png" }, this.OnAditionalAssetsLoaded);
 	}
 
 	private void OnAditionalAssetsLoaded(){
