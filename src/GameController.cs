@@ -239,9 +239,9 @@ public class GameController : MonoBehaviour
 	{
 		PauseButton.onClick.AddListener(OnPauseGame);
 		Stack.ON_GAMEOVER += OnGameOverEvent;
+		Stack.ON_ADDED += OnSmightyAdded;
 		Stack.ON_ADDED += OnStackChanged;
 		Stack.ON_REMOVED += OnStackChanged;
-		Stack.ON_ADDED += OnSmightyAdded;
 		Stack.ON_REMOVED += OnSmightyRemoved;
 		Stack.ON_FREEZE += OnStackFreeze;
 		TouchDetector.OnKeyEscape += OnAndroidBack;
