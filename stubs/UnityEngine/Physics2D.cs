@@ -34,6 +34,7 @@ namespace UnityEngine
 				{
 					joint.connectedBody.Solve(dt);
 					transform.position = joint.connectedBody.transform.position + joint.offset;
+					velocity = joint.connectedBody.velocity;
 					return;
 				}
 			velocity.y -= 9.81f * gravityScale * dt;
