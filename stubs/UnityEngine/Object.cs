@@ -3,7 +3,6 @@
 using System;
 using System.Collections;
 using System.Collections.Generic;
-using System.Reflection;
 
 namespace UnityEngine
 {
@@ -108,7 +107,6 @@ namespace UnityEngine
 		public GameObject gameObject { get { return this; } }
 		public bool activeSelf { get { return active; } }
 		public bool activeInHierarchy { get { return active && (transform.parent == null || transform.parent.gameObject.activeInHierarchy); } }
-		public string tag { get; set; }
 
 		public void SetActive(bool value)
 		{
@@ -198,7 +196,6 @@ namespace UnityEngine
 		public GameObject gameObject { get; internal set; }
 		public Transform transform { get { return gameObject.transform; } }
 		public override string name { get { return gameObject != null ? gameObject.name : base.name; } set { if (gameObject != null) gameObject.name = value; else base.name = value; } }
-		public string tag { get { return gameObject.tag; } set { gameObject.tag = value; } }
 		internal bool awoken, started;
 
 		public T GetComponent<T>() { return gameObject.GetComponent<T>(); }
@@ -239,11 +236,6 @@ namespace UnityEngine
 			return c;
 		}
 
-		public Coroutine StartCoroutine(string methodName)
-		{
-			return StartCoroutine((IEnumerator)GetType().GetMethod(methodName, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic).Invoke(this, null));
-		}
-
 		public void StopCoroutine(Coroutine routine)
 		{
 			if (routine != null)
@@ -255,24 +247,6 @@ namespace UnityEngine
 			foreach (Coroutine c in Host.coroutines)
 				if (c.routine == routine)
 					c.done = true;
-		}
-
-		public void StopAllCoroutines()
-		{
-			foreach (Coroutine c in Host.coroutines)
-				if (c.owner == this)
-					c.done = true;
-		}
-
-		public void Invoke(string methodName, float time)
-		{
-			StartCoroutine(Later(methodName, time));
-		}
-
-		private IEnumerator Later(string methodName, float time)
-		{
-			yield return new WaitForSeconds(time);
-			Host.Send(this, methodName);
 		}
 
 		public static void print(object message) { Debug.Log(message); }
@@ -349,7 +323,4 @@ namespace UnityEngine
 
 	[AttributeUsage(AttributeTargets.Field)]
 	public sealed class SerializeField : Attribute { }
-
-	[AttributeUsage(AttributeTargets.Field)]
-	public sealed class HideInInspector : Attribute { }
 }

@@ -67,7 +67,6 @@ namespace UnityEngine
 	{
 		public Vector2 offset;
 		public PhysicsMaterial2D sharedMaterial;
-		public bool isTrigger;
 
 		public Rigidbody2D attachedRigidbody { get { return GetComponent<Rigidbody2D>(); } }
 		public virtual Bounds bounds { get { return new Bounds(transform.position + Scaled(offset), Vector3.zero); } }
@@ -108,10 +107,6 @@ namespace UnityEngine
 	public class Collision2D
 	{
 		public Collider2D collider { get; internal set; }
-		public Collider2D otherCollider { get; internal set; }
-		public GameObject gameObject { get { return collider.gameObject; } }
-		public Transform transform { get { return collider.transform; } }
-		public Rigidbody2D rigidbody { get { return collider.attachedRigidbody; } }
 	}
 
 	public struct RaycastHit2D
@@ -167,8 +162,8 @@ namespace UnityEngine
 			{
 				if (a.destroyed || b.destroyed || !a.enabled || !b.enabled)
 					continue;
-				a.gameObject.SendMessage("OnCollisionEnter2D", new Collision2D { collider = b, otherCollider = a });
-				b.gameObject.SendMessage("OnCollisionEnter2D", new Collision2D { collider = a, otherCollider = b });
+				a.gameObject.SendMessage("OnCollisionEnter2D", new Collision2D { collider = b });
+				b.gameObject.SendMessage("OnCollisionEnter2D", new Collision2D { collider = a });
 			}
 		}
 

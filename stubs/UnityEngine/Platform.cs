@@ -38,7 +38,6 @@ namespace UnityEngine
 	public static class Debug
 	{
 		public static void Log(object message) { Console.WriteLine(message); }
-		public static void LogWarning(object message) { Console.WriteLine(message); }
 		public static void LogError(object message) { Console.Error.WriteLine(message); }
 	}
 
@@ -93,7 +92,6 @@ namespace UnityEngine
 		internal static readonly List<Camera> all = new List<Camera>();
 
 		public float orthographicSize = 5f;
-		public bool orthographic = true;
 		public Color backgroundColor;
 
 		public Camera() { all.Add(this); }
@@ -151,7 +149,6 @@ namespace UnityEngine
 		public string error { get; private set; }
 		public bool isDone { get { return Time.frameCount > frame; } }
 		public float progress { get { return isDone ? 1f : 0f; } }
-		public byte[] bytes { get { return data; } }
 		public string text { get { return data == null ? "" : System.Text.Encoding.UTF8.GetString(data); } }
 
 		public Texture2D textureNonReadable
@@ -232,7 +229,6 @@ namespace UnityEngine
 		public bool enabled = true;
 		public Material material;
 		public Material sharedMaterial;
-		public int sortingOrder;
 
 		public virtual Bounds bounds { get { return new Bounds(transform.position, Vector3.zero); } }
 		public bool isVisible { get { return Camera.main != null && bounds.Intersects(Camera.main.View); } }

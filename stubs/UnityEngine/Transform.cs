@@ -15,7 +15,6 @@ namespace UnityEngine
 		public Quaternion localRotation { get; set; } = Quaternion.identity;
 		public Quaternion rotation { get { return localRotation; } set { localRotation = value; } }
 		public Vector3 eulerAngles { get { return localRotation.eulerAngles; } set { localRotation = Quaternion.Euler(value.x, value.y, value.z); } }
-		public Vector3 localEulerAngles { get { return eulerAngles; } set { eulerAngles = value; } }
 
 		public Vector3 position
 		{
@@ -53,22 +52,6 @@ namespace UnityEngine
 			parentTransform.children.Add(this);
 		}
 
-		public void SetAsFirstSibling()
-		{
-			if (parentTransform == null)
-				return;
-			parentTransform.children.Remove(this);
-			parentTransform.children.Insert(0, this);
-		}
-
-		public Transform Find(string n)
-		{
-			foreach (Transform child in children)
-				if (child.name == n)
-					return child;
-			return null;
-		}
-
 		public void Translate(Vector3 translation) { position = position + translation; }
 		public void Translate(float x, float y, float z) { Translate(new Vector3(x, y, z)); }
 
@@ -94,9 +77,6 @@ namespace UnityEngine
 	{
 		public Vector2 sizeDelta { get; set; } = new Vector2(100f, 100f);
 		public Vector2 pivot { get; set; } = new Vector2(0.5f, 0.5f);
-		public Vector2 anchorMin { get; set; } = new Vector2(0.5f, 0.5f);
-		public Vector2 anchorMax { get; set; } = new Vector2(0.5f, 0.5f);
-		public Vector2 anchoredPosition { get { return localPosition; } set { localPosition = new Vector3(value.x, value.y, localPosition.z); } }
 
 		public Rect rect { get { return new Rect(-pivot.x * sizeDelta.x, -pivot.y * sizeDelta.y, sizeDelta.x, sizeDelta.y); } }
 
@@ -109,12 +89,5 @@ namespace UnityEngine
 			fourCornersArray[2] = p + new Vector3(r.xMax * localScale.x, r.yMax * localScale.y, 0f);
 			fourCornersArray[3] = p + new Vector3(r.xMax * localScale.x, r.yMin * localScale.y, 0f);
 		}
-
-		public void SetSizeWithCurrentAnchors(Axis axis, float size)
-		{
-			sizeDelta = axis == Axis.Horizontal ? new Vector2(size, sizeDelta.y) : new Vector2(sizeDelta.x, size);
-		}
-
-		public enum Axis { Horizontal, Vertical }
 	}
 }
