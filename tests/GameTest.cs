@@ -66,6 +66,16 @@ public abstract class GameTest : IDisposable
 		Frames(seconds);
 	}
 
+	// What is logged while the action runs (the service stand-ins log their calls).
+	protected static string Output(Action action)
+	{
+		TextWriter was = Console.Out;
+		StringWriter log = new StringWriter();
+		Console.SetOut(log);
+		try { action(); } finally { Console.SetOut(was); }
+		return log.ToString();
+	}
+
 	protected static string StreamingAssets { get { return Path.Combine(AppContext.BaseDirectory, "StreamingAssets"); } }
 
 	protected static void Frames(float seconds)

@@ -81,16 +81,6 @@ public class GameTests : GameTest
 		return t == null ? null : t.gameObject;
 	}
 
-	// What is logged (the game services stand-in logs its calls) while the action runs.
-	static string Logged(Action action)
-	{
-		TextWriter was = Console.Out;
-		StringWriter log = new StringWriter();
-		Console.SetOut(log);
-		try { action(); } finally { Console.SetOut(was); }
-		return log.ToString();
-	}
-
 	static string CountDown()
 	{
 		TextMeshProUGUI text = Object.FindObjectOfType<GameController>().CountDownText;
@@ -128,7 +118,7 @@ public class GameTests : GameTest
 
 		GCManager.GetInstance().Initialize();
 		D.playerData.score = 9995;
-		string log = Logged(() => Drop(1));
+		string log = Output(() => Drop(1));
 
 		Assert.Single(Tower);
 		Assert.True(Tower[0].IsConnected);
@@ -213,7 +203,7 @@ public class GameTests : GameTest
 		Quiet();
 		Drop(1);
 		D.playerData.lives = 1;
-		string log = Logged(() => Hazard(true));
+		string log = Output(() => Hazard(true));
 
 		Assert.Equal(-1, D.playerData.lives);
 		GameOverDialogue over = Dialogue<GameOverDialogue>();

@@ -32,15 +32,6 @@ public class MenuTests : GameTest
 		return sources[sources.Length - 1].volume;
 	}
 
-	static string Output(Action action)
-	{
-		TextWriter was = Console.Out;
-		StringWriter log = new StringWriter();
-		Console.SetOut(log);
-		try { action(); } finally { Console.SetOut(was); }
-		return log.ToString();
-	}
-
 	static void Paid(string sku)
 	{
 		AndroidInAppPurchaseManager.ActionProductPurchased(new BillingResult(0, "OK", new GooglePurchaseTemplate { SKU = sku }));
