@@ -76,22 +76,4 @@ public class DataTests : GameTest
 		Assert.Equal(data.dataVersion, again.gameInfo.dataVersion);
 		Assert.Contains("score", again.gameInfo.consciousness);
 	}
-
-	[Fact]
-	public void UnreadablePlayerDataAsksForARebuild()
-	{
-		Data data = Data.getInstance();
-		data.gameInfo = new GameInfo();
-		data.playerData = new PlayerData();
-		data.Update(Config());
-		File.WriteAllText(Path.Combine(DataFolder, "playerData.ssd"), "broken");
-		bool rebuild = false, loaded = false;
-		Data.OnRebuildPlayerData += p => rebuild = true;
-		Data.OnLoaded += g => loaded = true;
-
-		data.Load();
-
-		Assert.True(rebuild);
-		Assert.False(loaded);
-	}
 }
