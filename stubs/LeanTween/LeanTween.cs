@@ -129,7 +129,6 @@ public static class LeanTween
 		{
 			runner = new GameObject("~LeanTween", typeof(Runner));
 			UnityEngine.Object.DontDestroyOnLoad(runner);
-			runner.SetActive(true);
 		}
 		LTDescr d = new LTDescr { id = ++lastId, target = target, time = time, to = to, get = get, set = set, createdFrame = Time.frameCount };
 		tweens.Add(d);

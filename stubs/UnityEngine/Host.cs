@@ -49,14 +49,14 @@ namespace UnityEngine
 					op.isDone = true;
 				}
 			}
-			foreach (Behaviour b in Live<Behaviour>())
+			foreach (Behaviour b in Object.FindObjectsOfType<Behaviour>())
 				if (!b.started && b.awoken && b.isActiveAndEnabled)
 				{
 					b.started = true;
 					Send(b, "Start");
 				}
 			Physics2D.Simulate(deltaTime);
-			foreach (Behaviour b in Live<Behaviour>())
+			foreach (Behaviour b in Object.FindObjectsOfType<Behaviour>())
 				if (b.started && b.isActiveAndEnabled && !b.destroyed)
 					Send(b, "Update");
 			foreach (Coroutine c in coroutines.ToArray())
@@ -105,15 +105,6 @@ namespace UnityEngine
 				throw new ArgumentException("Scene not registered: " + name);
 			build();
 			SceneManager.RaiseLoaded();
-		}
-
-		private static IEnumerable<T> Live<T>()
-		{
-			foreach (GameObject go in objects.ToArray())
-				if (!go.destroyed && go.activeInHierarchy)
-					foreach (Component c in go.components.ToArray())
-						if (c is T t && !c.destroyed)
-							yield return t;
 		}
 
 		internal static void DestroyNow(Object obj)
