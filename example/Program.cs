@@ -67,6 +67,12 @@ public static class Program
 				case "look":
 					Look();
 					break;
+				case "background":
+					// The frame the app is away is as long as Unity lets a frame be (maximumDeltaTime, 1/3 s).
+					Host.Pause(true);
+					Step(1f / 3f);
+					Host.Pause(false);
+					break;
 				case "quit":
 					return 0;
 				default:
@@ -93,9 +99,9 @@ public static class Program
 	}
 
 	// One frame; afterwards, moved lists the bodies whose position changed in it.
-	static void Step()
+	static void Step(float length = Frame)
 	{
-		Host.Step(Frame);
+		Host.Step(length);
 		Dictionary<Rigidbody2D, Vector3> now = new Dictionary<Rigidbody2D, Vector3>();
 		moved.Clear();
 		foreach (Rigidbody2D body in UnityEngine.Object.FindObjectsOfType<Rigidbody2D>())

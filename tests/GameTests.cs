@@ -292,7 +292,9 @@ public class GameTests : GameTest
 		Quiet();
 		Drop(2);
 		Drop(3);
-		Object.FindObjectOfType<GameController>().gameObject.SendMessage("OnApplicationPause", true);
+		Host.Pause(true);
+		Host.Step(1f / 60f);
+		Host.Pause(false);
 		Frames(1f);
 		Assert.NotNull(Dialogue<GamePauseDialogue>());
 

@@ -75,6 +75,14 @@ namespace UnityEngine
 				}
 		}
 
+		// The app leaves the screen (true) or comes back (false): OnApplicationPause to every active behaviour.
+		public static void Pause(bool paused)
+		{
+			foreach (Behaviour b in Object.FindObjectsOfType<Behaviour>())
+				if (b.isActiveAndEnabled && !b.destroyed)
+					Send(b, "OnApplicationPause", new object[] { paused });
+		}
+
 		public static void Reset()
 		{
 			Resetting?.Invoke();
