@@ -73,14 +73,26 @@ public class BehaviourTests : GameTest
 	{
 		GameObject go = new GameObject("Hand", typeof(Image), typeof(TutorialTouchAnimation));
 		Image hand = go.GetComponent<Image>();
+		// The widest tilt in a turn: the hand shakes past the angle it turns to, then stands upright again.
+		Func<int, float> turn = frames =>
+		{
+			float widest = 0f;
+			for (int i = 0; i < frames; i++)
+			{
+				Frames(1);
+				float z = go.transform.eulerAngles.z > 180f ? go.transform.eulerAngles.z - 360f : go.transform.eulerAngles.z;
+				widest = Math.Abs(z) > Math.Abs(widest) ? z : widest;
+			}
+			return widest;
+		};
 
-		Frames(61);
+		Assert.True(turn(61) < -17f);
 		Assert.InRange(go.transform.localScale.x, 0.8f, 1f);
-		Assert.Equal(343f, go.transform.eulerAngles.z, 2);
+		Assert.Equal(0f, go.transform.eulerAngles.z, 2);
 		Assert.Equal(1f, hand.color.a);
-		Frames(60);
+		Assert.True(turn(60) > 17f);
 		Assert.InRange(go.transform.localScale.x, 0.5f, 0.7f);
-		Assert.Equal(17f, go.transform.eulerAngles.z, 2);
+		Assert.Equal(0f, go.transform.eulerAngles.z, 2);
 		Assert.Equal(0f, hand.color.a);
 		Frames(60);
 		Assert.InRange(go.transform.localScale.y, 0.8f, 1f);

@@ -1,6 +1,7 @@
-// Stand-in for the LeanTween tweening plug-in: tweens move a value linearly (ease ignored) from the
-// value it has when the delay has passed (or the setFrom value) to the target, one step a frame,
-// then call their on-complete. A hidden behaviour, kept across scenes, advances them.
+// Stand-in for the LeanTween tweening plug-in: tweens move a value from the value it has when the
+// delay has passed (or the setFrom value) to the target, one step a frame, shaped by their ease
+// (easeInCubic, easeOutCubic, easeOutElastic, easeShake; any other is linear), then call their
+// on-complete. A hidden behaviour, kept across scenes, advances them.
 using System;
 using System.Collections.Generic;
 using UnityEngine;
@@ -14,6 +15,7 @@ public class LTDescr
 	internal GameObject target;
 	internal float time, delay, passed;
 	internal int createdFrame;
+	internal LeanTweenType ease;
 	internal bool started, hasFrom, recursive = true;
 	internal Vector3 from, to;
 	internal Func<Vector3> get;
@@ -21,7 +23,7 @@ public class LTDescr
 	internal Action onComplete;
 
 	public LTDescr setDelay(float delay) { this.delay = delay; return this; }
-	public LTDescr setEase(LeanTweenType easeType) { return this; }
+	public LTDescr setEase(LeanTweenType easeType) { ease = easeType; return this; }
 	public LTDescr setOnComplete(Action onComplete) { this.onComplete = onComplete; return this; }
 	public LTDescr setFrom(float from) { return setFrom(new Vector3(from, 0f, 0f)); }
 	public LTDescr setFrom(Vector3 from) { this.from = from; hasFrom = true; return this; }
@@ -143,6 +145,21 @@ public static class LeanTween
 		return own == null ? new T[0] : new[] { own };
 	}
 
+	// The share of the way from the start to the target at time t (0 to 1): cubic eases start or end
+	// slowly; elastic overshoots the target and settles on it; shake swings past the target and back,
+	// dying away, and ends where it started.
+	private static float Ease(LeanTweenType ease, float t)
+	{
+		switch (ease)
+		{
+			case LeanTweenType.easeInCubic: return t * t * t;
+			case LeanTweenType.easeOutCubic: return 1f - (1f - t) * (1f - t) * (1f - t);
+			case LeanTweenType.easeOutElastic: return t >= 1f ? 1f : 1f - (float)(Math.Pow(2, -10 * t) * Math.Cos(t * 2 * Math.PI / 0.3));
+			case LeanTweenType.easeShake: return 2f * (1f - t) * (float)Math.Sin(t * 3 * Math.PI);
+			default: return t;
+		}
+	}
+
 	private static float Signed(float degrees) { return degrees > 180f ? degrees - 360f : degrees; }
 
 	private static Vector3 Signed(Vector3 euler) { return new Vector3(Signed(euler.x), Signed(euler.y), Signed(euler.z)); }
@@ -174,7 +191,7 @@ public static class LeanTween
 				float t = d.time <= 0f ? 1f : Mathf.Clamp01((d.passed - d.delay) / d.time);
 				if (t > 1f - 1e-4f)
 					t = 1f;
-				d.set?.Invoke(Vector3.Lerp(d.from, d.to, t));
+				d.set?.Invoke(d.from + (d.to - d.from) * Ease(d.ease, t));
 				if (t < 1f)
 					continue;
 				tweens.Remove(d);
