@@ -312,9 +312,12 @@ public class SmightyStack : MonoBehaviour {
 				yield return new WaitForFixedUpdate();
 
 				collider.transform.rotation = Quaternion.identity;
-				this.SmightyColliders[0].transform.Translate(0, 2 + i, 0);
-				this.SmightyColliders[0].transform.rotation = new Quaternion(0, 0, 0, 0);
-				this.SmightyColliders[0].ConnectCollider(collider);
+				// An emptied tower has no bottom to lift: the new character goes straight onto the plate.
+				if (this.SmightyColliders.Count > 0) {
+					this.SmightyColliders[0].transform.Translate(0, 2 + i, 0);
+					this.SmightyColliders[0].transform.rotation = Quaternion.identity;
+					this.SmightyColliders[0].ConnectCollider(collider);
+				}
 				// Inserting at 0 keeps index 0 as the bottom, joined to the plate.
 				this.SmightyColliders.Insert(0, collider);
 

@@ -384,6 +384,23 @@ public class GameTests : GameTest
 	}
 
 	[Fact]
+	public void AnAnvilThatClearsTheTowerRefillsItFromTheSavedStack()
+	{
+		PlayOn(new List<int> { 1, 2, 3, 1, 2, 3, 1, 2, 3, 1 });
+		Quiet();
+		Stack.KillForce = Stack.StackHeight;
+
+		Hazard(true);
+		Frames(1f);
+
+		Assert.Equal(new List<int> { 1, 2, 3 }, D.playerData.smighties);
+		Assert.Equal(D.playerData.smighties, Ids());
+		Assert.Same(Stack.StackHolder.GetComponent<Rigidbody2D>(), Tower[0].LeftMotor.connectedBody);
+		Assert.True(Tower[2].AcceptConnection);
+		Assert.True(Stack.StackHolder.UpdateInput);
+	}
+
+	[Fact]
 	public void TheLivesDisplayFollowsAndTheThirdAnvilEndsTheGame()
 	{
 		Play();
