@@ -4,7 +4,7 @@ public static class CameraExtensions
 {
 	public static Bounds OrthographicBounds(this Camera camera)
 	{
-		float screenAspect = (float)Camera.main.pixelWidth / (float)Camera.main.pixelHeight;
+		float screenAspect = (float)camera.pixelWidth / (float)camera.pixelHeight;
 		float cameraHeight = camera.orthographicSize * 2;
 		Bounds bounds = new Bounds(
 			camera.transform.position, 

@@ -11,7 +11,7 @@ public class FlashingText : MonoBehaviour {
 	public bool AutoStart = true;
 	//by default start automatically
 	public float Speed = 0.3f;
-	public float ScaleDown = 1.3f;
+	public float ScaleDown = 1f;
 	public float ScaleUp = 1.3f;
 	private void Start () {
 		if(AutoStart) {

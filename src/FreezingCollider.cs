@@ -38,7 +38,7 @@ public class FreezingCollider : ObjectsCollider {
 
     private void Destroy()
     {
-        this.transform.rotation = new Quaternion(0f, 0f, 0f, 0f);
+        this.transform.rotation = Quaternion.identity;
 
         if (ON_DESTROY != null)
         {

@@ -53,11 +53,15 @@ public class KillerCollider : ObjectsCollider
 
     protected bool Used = false;
 
-    private void Destroy()
+    // A pooled killer is reused: its kill is counted again once it is active again.
+    void OnEnable()
     {
         Used = false;
+    }
 
-        this.transform.rotation = new Quaternion(0f, 0f, 0f, 0f);
+    private void Destroy()
+    {
+        this.transform.rotation = Quaternion.identity;
 
         if (ON_DESTROY != null)
         {

@@ -110,7 +110,7 @@ public class SmightyCharacterCollider : ObjectsCollider {
         LeftMotor.enabled = false;
         RightMotor.enabled = false;
 
-        this.transform.rotation = new Quaternion(0f, 0f, 0f, 0f);
+        this.transform.rotation = Quaternion.identity;
 
         this.IsConnected = false;
         this.AcceptConnection = false;

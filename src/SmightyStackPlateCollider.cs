@@ -40,11 +40,11 @@ public class SmightyStackPlateCollider : ObjectsCollider {
 		// For example, orthographicSize 5, aspect 0.5625 and collider width 2 give 5 * 0.5625 *
 		// 0.5 + 2 = 3.40625.
 		float maxPos = (Camera.main.orthographicSize * Camera.main.aspect * 0.5f) + this.GetComponent<BoxCollider2D>().size.x;
-		float move = Input.acceleration.x;
+		float move = Input.acceleration.x * Time.smoothDeltaTime * 20;
 		if (transform.position.x + move > -maxPos) {
 			if (transform.position.x + move < maxPos) {
 				Vector3 position = new Vector3(transform.position.x + move, transform.position.y, transform.position.z);
-				this.transform.Translate(Input.acceleration.x * Time.smoothDeltaTime * 20, 0, 0);
+				this.transform.Translate(move, 0, 0);
 			}
 		}
 		Debug.Log("Input.acceleration.x - " + Input.acceleration.x.ToString());

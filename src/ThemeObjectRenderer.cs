@@ -60,6 +60,8 @@ public class ThemeObjectRenderer : MonoBehaviour
         }
 
         UpdateMovement();
+        // Keeps the direction but takes this frame's step, so the speed does not depend on frame rate.
+        movement = movement.x < 0 ? leftMovement : movement.x > 0 ? rightMovement : movement;
     }
 
     void UpdateMovement()

@@ -24,6 +24,7 @@ public class WigglingTransform : MonoBehaviour
 
 	public void StartWiggling()
 	{
+		LeanTween.cancel (gameObject);
 		AnimationIn ();
 	}
 
