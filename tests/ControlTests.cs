@@ -391,8 +391,12 @@ public class ControlTests : GameTest
 		Input.mouseButton = true;
 		Input.mousePosition = on;
 		Frame();
+		Frame();
 		Assert.True(detector.ActiveInput);
+		Input.mouseButton = false;
+		Frame();
 		Input.keys.Add(KeyCode.Escape);
+		Frame();
 		Frame();
 
 		Assert.Equal("began Box, moved Box, ended Box, canceled Box, ended Box, escape", string.Join(", ", seen));

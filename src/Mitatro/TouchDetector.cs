@@ -4,8 +4,8 @@ using UnityEngine.EventSystems;
 namespace Mitatro
 {
   /// <summary>
-  /// Reports the scene object under the first touch, or under the held mouse button, through static
-  /// events.
+  /// Reports the scene object under the first touch, or under the mouse when its button is released,
+  /// through static events.
   /// </summary>
   public class TouchDetector : MonoBehaviour
   {
@@ -123,12 +123,12 @@ namespace Mitatro
           }
         }
       }
-      else if (Input.GetKey (KeyCode.Escape))
+      else if (Input.GetKeyDown (KeyCode.Escape))
       {
         if (OnKeyEscape != null)
           OnKeyEscape ();
       }
-      else if (Input.GetMouseButton(0))
+      else if (Input.GetMouseButtonUp(0))
       {
         Vector3 mousePosition = Input.mousePosition;
         Vector3 wp = Camera.main.ScreenToWorldPoint(mousePosition);

@@ -73,6 +73,7 @@ namespace UnityEngine
 					destroyQueue.Remove(d);
 					DestroyNow(d.Key);
 				}
+			Input.EndFrame();
 		}
 
 		// The app leaves the screen (true) or comes back (false): OnApplicationPause to every active behaviour.
@@ -97,6 +98,8 @@ namespace UnityEngine
 			nextFrame.Clear();
 			OpenedURLs.Clear();
 			QuitRequested = false;
+			Input.lastKeys.Clear();
+			Input.lastMouseButton = false;
 			Time.time = 0f;
 			Camera.all.Clear();
 			Physics2D.Clear();

@@ -80,11 +80,22 @@ namespace UnityEngine
 		public static Vector3 acceleration;
 		public static readonly List<KeyCode> keys = new List<KeyCode>();
 		public static readonly List<Touch> touches = new List<Touch>();
+		// The keys and the mouse button as the last frame left them.
+		internal static readonly List<KeyCode> lastKeys = new List<KeyCode>();
+		internal static bool lastMouseButton;
 
 		public static int touchCount { get { return touches.Count; } }
 		public static Touch GetTouch(int index) { return touches[index]; }
 		public static bool GetMouseButton(int button) { return button == 0 && mouseButton; }
-		public static bool GetKey(KeyCode key) { return keys.Contains(key); }
+		public static bool GetMouseButtonUp(int button) { return button == 0 && lastMouseButton && !mouseButton; }
+		public static bool GetKeyDown(KeyCode key) { return keys.Contains(key) && !lastKeys.Contains(key); }
+
+		internal static void EndFrame()
+		{
+			lastKeys.Clear();
+			lastKeys.AddRange(keys);
+			lastMouseButton = mouseButton;
+		}
 	}
 
 	public class Camera : Behaviour
