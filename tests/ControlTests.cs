@@ -286,6 +286,9 @@ public class ControlTests : GameTest
 		AudioSource clickSource = LastSource(sound);
 		long music = sound.Play("Music", true, true, 0.2f, ESoundChannel.Music);
 		AudioSource musicSource = LastSource(sound);
+		long later = sound.Play("Later", 44100);
+		sound.Stop(sound.Play("Pop", 0, 0.05f), fadeOut: true);
+		AudioSource popSource = LastSource(sound);
 		Assert.True(sound.IsPlaying(click));
 		Assert.True(sound.IsPlaying("Music"));
 		Assert.Equal("Click", clickSource.clip.name);
@@ -293,6 +296,8 @@ public class ControlTests : GameTest
 		Frames(1.5f);
 		Assert.False(sound.IsPlaying(click));
 		Assert.True(clickSource == null);
+		Assert.True(sound.IsPlaying(later));
+		Assert.True(popSource != null);
 		Assert.True(sound.IsPlaying(music));
 		Assert.Equal(0.15f, musicSource.volume, 2);
 
@@ -337,10 +342,14 @@ public class ControlTests : GameTest
 		Assert.Equal(0.5f, fx.volume);
 		Assert.Equal(1f, LastSource(sound).volume);
 
+		sound.Play("Intro", true, true, 1f, ESoundChannel.Music);
+		AudioSource intro = LastSource(sound);
+		Frames(1f);
 		sound.MuteChannel(ESoundChannel.Music);
 		long theme = sound.Play("Theme", true, true, 1f, ESoundChannel.Music);
 		Frames(1f);
 		Assert.Equal(0f, LastSource(sound).volume);
+		Assert.Equal(0f, intro.volume);
 		sound.Stop(theme, fadeOut: true);
 		Assert.False(sound.IsPlaying(theme));
 	}

@@ -11,5 +11,6 @@ namespace Mitatro
 		public float volume;
 		public ESoundChannel channelType;
 		public float position;
+		public bool paused;
 	}
 }

@@ -68,6 +68,8 @@ namespace Mitatro
         // The requested volume stays in audioFile.volume, so unmuting the channel can restore it.
         audioFile.channel.volume = AudioChannels [channel].mute ? 0f : audioFile.volume;
 
+        // The delay is in samples at 44100 Hz; the clip's time starts once it has passed.
+        audioFile.position = -(delay / 44100f);
         audioFile.channel.Play (delay);
 
         return audioFile.id;
@@ -165,6 +167,7 @@ namespace Mitatro
                 StartCoroutine (
                   FadeAudio (audioFile, audioFile.channel.volume, 0f, (AudioFile audio) => {
                     audio.channel.Pause();
+                    audio.paused = true;
                   }));
               }
             } 
@@ -263,7 +266,7 @@ namespace Mitatro
 
       if (from < to)
       {
-        while (audioFile.channel.volume < to)
+        while (audioFile.channel.volume < to && !AudioChannels [audioFile.channelType].mute)
         {
           audioFile.channel.volume += step * Time.deltaTime;
 
@@ -280,7 +283,7 @@ namespace Mitatro
         }
       }
 
-      audioFile.channel.volume = to;
+      audioFile.channel.volume = AudioChannels [audioFile.channelType].mute ? 0f : to;
 
       if (onComplete != null)
       {
@@ -322,18 +325,20 @@ namespace Mitatro
     }
 
     /// <summary>
-    /// Playback time is counted from frame time. Once it reaches the clip length, a one-shot sound
-    /// is destroyed and a looping sound's counter is reset.
+    /// Playback time is counted from frame time until a fade-out pauses the sound. Once it reaches
+    /// the clip length, or the clip is missing, a one-shot sound is destroyed and a looping sound's
+    /// counter is reset.
     /// </summary>
     private void Update()
     {
-      for (int i = 0; i < AudioFiles.Count; ++i)
+      for (int i = AudioFiles.Count - 1; i >= 0; --i)
       {
         try
         {
-          AudioFiles [i].position += Time.deltaTime;
+          if (!AudioFiles [i].paused)
+            AudioFiles [i].position += Time.deltaTime;
 
-          if (AudioFiles [i].sound.length <= AudioFiles [i].position)
+          if (AudioFiles [i].sound == null || AudioFiles [i].sound.length <= AudioFiles [i].position)
           {
             if (!AudioFiles [i].channel.loop)
             {
