@@ -466,6 +466,9 @@ public class ControlTests : GameTest
 		NativeImage cached = Picture("PopUp.png", false);
 		Assert.Same(first.sprite, cached.sprite);
 		Assert.Equal(1f, cached.color.a);
+		Object.Destroy(cached.gameObject);
+		Frames(0.1f);
+		Assert.True(first.sprite != null);
 
 		NativeImage own = Picture("Logo.png", false);
 		Frames(0.1f);
@@ -496,6 +499,7 @@ public class ControlTests : GameTest
 		GameObject second = new GameObject("Second", typeof(UIBlocker));
 		Frame();
 		Assert.True(second == null);
+		Assert.Same(go.GetComponent<UIBlocker>(), UIBlocker.Instance);
 	}
 
 	private static void Languages()

@@ -78,13 +78,16 @@ namespace Mitatro {
 			string path = Path(StreamingPath);
 			Debug.Log ("NativeImage Load Texture Path: " + path);
 			
-			if (!System.IO.File.Exists(path)) {
+			// A URL (as on Android) can only be tried; a plain path must name a file.
+			if (path.Contains("://") || System.IO.File.Exists(path)) {
 				Debug.Log ("NativeImage File Exist");
 				WWW l = new WWW(path);
 				
-				while (!l.isDone) {
-					if (l.error != null)
+				while (!l.isDone || l.error != null) {
+					if (l.error != null) {
 						print ("ERROR - LOAD STREAMING ASSET - " + l.error + "\n" + l.url);
+						yield break;
+					}
 					
 					yield return null;
 				}
@@ -117,9 +120,9 @@ namespace Mitatro {
 		protected override void OnDestroy()
 		{
 			if (!Application.isPlaying) return;
-			// Cached sprites may be shown by other instances, so only uncached ones have their
-			// texture and sprite destroyed.
-			if (this.sprite != null && !Cache)
+			// Cached sprites may be shown by other instances, so only sprites outside the cache have
+			// their texture and sprite destroyed.
+			if (this.sprite != null && !Cache && !_assetsCache.ContainsValue(this.sprite))
 			{
 				try
 				{

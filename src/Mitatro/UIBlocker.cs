@@ -46,7 +46,8 @@ namespace Mitatro
         }
         void OnDestroy()
         {
-            Instance = null;
+            if (Instance == this)
+                Instance = null;
         }
     }
 }
