@@ -38,8 +38,9 @@ namespace Mitatro
         mono.StopCoroutine(coroutine);
       }
 
-      // Drops the reference only; handlers already added stay attached.
+      // Disposes of the request and drops it; handlers already added stay attached.
       if(request != null) {
+        request.Dispose();
         request = null;
       }
     }
@@ -48,8 +49,8 @@ namespace Mitatro
     {
       request = new WWW(url);
 
-      while(!request.isDone) {
-        // Checked every frame until done. OnError ends the load without OnLoaded.
+      while(!request.isDone || request.error != null) {
+        // Checked every frame until done, and once done. OnError ends the load without OnLoaded.
         if(request.error != null) {
           Debug.Log("ASSET LOADER - " + request.error); 
           if(OnError != null) {
