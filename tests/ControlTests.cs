@@ -112,6 +112,20 @@ public class ControlTests : GameTest
 		Scroll(list, 50f);
 		Assert.Equal("item0 item1 item2 item3 item4 -", Rows(list));
 		Assert.Equal(6, Object.FindObjectsOfType<ListRow>().Length);
+
+		// New data after scrolling back fills forward from the first visible row.
+		list.DataProvider = Enumerable.Range(0, 20).Select(i => (object)("new" + i)).ToArray();
+		Frame();
+		Assert.Equal("new0 new1 new2 new3 new4 new5", Rows(list));
+		// No data: the placed rows stay and scrolling goes on without errors.
+		list.DataProvider = null;
+		TextWriter was = Console.Error;
+		StringWriter errors = new StringWriter();
+		Console.SetError(errors);
+		Scroll(list, 250f);
+		Console.SetError(was);
+		Assert.Equal("", errors.ToString());
+		Assert.Equal("new2 new3 new4 new5 - -", Rows(list));
 	}
 
 	[Fact]

@@ -190,8 +190,10 @@ namespace Mitatro
 		void Update()
 		{
 			// Places every idle view on consecutive rows, starting at the next index needed. Views
-			// left over when the index runs out of range stay idle.
-			if (this.renderersCache.Count == 0) return;
+			// left over when the index runs out of range stay idle. Without data nothing is placed.
+			if (this.renderersCache.Count == 0 || this.dataProvider == null) return;
+			// With no view placed, rows are filled forward from the first visible one.
+			if (this.renderersStack.Count == 0) this.scrollingDirection = EScrollingDirection.Forward;
 			int index = GetRendererDrawingIndex();
 			List<IListViewRenderer> renderersDoted = new List<IListViewRenderer>();
 			// Iterates over a copy because views are removed from the cache inside the loop.
@@ -359,7 +361,7 @@ namespace Mitatro
 						for (int i = 0; i < this.renderersStack.Count; i++)
 						{
 							IListViewRenderer renderer = this.renderersStack[i];
-							if ((renderer.gameObject.transform.localPosition.y) < Math.Abs(this.container.localPosition.y - ((RectTransform)renderer.gameObject.transform).rect.height))
+							if ((Math.Abs(renderer.gameObject.transform.localPosition.y) + ((RectTransform)renderer.gameObject.transform).rect.height) < Math.Abs(this.container.localPosition.y))
 							{
 								list.Add(renderer);
 							}
