@@ -154,6 +154,9 @@ public class ModalDialogueController : MonoBehaviour
             currentDialog = newDialog;
             if (prevDialogue != null)
             {
+                // A closing dialogue ends in onCloseComplete, which opens the stack's first: the new one.
+                if (prevDialogue.state == EModalState.Closing)
+                    return;
                 cancelAnimation();
                 prevDialogue.state = EModalState.Waiting;
                 startCloseAnimation(prevDialogue, () =>
@@ -209,6 +212,7 @@ public class ModalDialogueController : MonoBehaviour
         catch (Exception ex)
         {
             Debug.LogError(ex);
+            onCloseComplete(dialogue);
         }
 
         if (OnOpen != null && dialogue != null && dialogue.content != null)
@@ -225,7 +229,7 @@ public class ModalDialogueController : MonoBehaviour
 
         if (dialogue.autoClose > 0)
         {
-            StartCoroutine(closeDelay(dialogue.autoClose));
+            StartCoroutine(closeDelay(dialogue.autoClose, dialogue));
         }
     }
 
@@ -360,12 +364,19 @@ public class ModalDialogueController : MonoBehaviour
 
             moveAnimationId = 0;
         }
+
+        if (alphaAnimationId != 0)
+        {
+            LeanTween.cancel(gameObject, alphaAnimationId);
+            alphaAnimationId = 0;
+        }
     }
 
-    private IEnumerator closeDelay(float delay)
+    private IEnumerator closeDelay(float delay, Dialogue dialogue)
     {
         yield return new WaitForSeconds(delay);
-        close();
+        if (currentDialog == dialogue)
+            close();
     }
 
     private Vector3 getPosition(EModalAnimationDirection direction)

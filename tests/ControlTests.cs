@@ -261,6 +261,27 @@ public class ControlTests : GameTest
 	}
 
 	[Fact]
+	public void ForceOpenWhileTheDialogueClosesLetsItClose()
+	{
+		List<string> events = new List<string>();
+		ModalDialogueController modal = Modal(events);
+		GameObject a = Dialogue("A"), c = Dialogue("C");
+		modal.open(a);
+		Frames(0.5f);
+		modal.close();
+		Frames(0.1f);
+		modal.open(c, forceOpen: true);
+		Frames(1f);
+		Assert.Same(c, modal.CurrentDialogue);
+		modal.close();
+		Frames(1f);
+
+		Assert.Equal("opened A, closed A, opened C, closed C", string.Join(", ", events));
+		Assert.Equal(0, modal.count);
+		Assert.False(modal.gameObject.activeSelf);
+	}
+
+	[Fact]
 	public void ModalDialoguesAutoCloseAndCloseAll()
 	{
 		List<string> events = new List<string>();
@@ -287,6 +308,23 @@ public class ControlTests : GameTest
 		Assert.Equal(0, modal.count);
 		Assert.False(modal.gameObject.activeSelf);
 		Assert.Equal("opened A, closed A, opened A, closed A", string.Join(", ", events));
+	}
+
+	[Fact]
+	public void AnAutoCloseClosedEarlyLeavesTheNextDialogueOpen()
+	{
+		List<string> events = new List<string>();
+		ModalDialogueController modal = Modal(events);
+		GameObject a = Dialogue("A"), b = Dialogue("B");
+		modal.open(a, 1f);
+		modal.open(b);
+		Frames(0.5f);
+		modal.close();
+		Frames(1.5f);
+
+		Assert.Same(b, modal.CurrentDialogue);
+		Assert.True(b.activeSelf);
+		Assert.Equal("opened A, closed A, opened B", string.Join(", ", events));
 	}
 
 	// The audio source that the last Play call added.
