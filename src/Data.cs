@@ -97,9 +97,10 @@ public class Data
             try
             {
                 System.Runtime.Serialization.Formatters.Binary.BinaryFormatter bf = new System.Runtime.Serialization.Formatters.Binary.BinaryFormatter();
-                System.IO.FileStream file = System.IO.File.Open(gameInfoUrl, System.IO.FileMode.Open);
-                gameInfo = (GameInfo)bf.Deserialize(file);
-                file.Close();
+                using (System.IO.FileStream file = System.IO.File.Open(gameInfoUrl, System.IO.FileMode.Open))
+                {
+                    gameInfo = (GameInfo)bf.Deserialize(file);
+                }
 
             }
             catch (System.Exception e)
@@ -119,9 +120,10 @@ public class Data
             try
             {
                 System.Runtime.Serialization.Formatters.Binary.BinaryFormatter bf = new System.Runtime.Serialization.Formatters.Binary.BinaryFormatter();
-                System.IO.FileStream file = System.IO.File.Open(gameDataUrl, System.IO.FileMode.Open);
-                gameData = (GameData)bf.Deserialize(file);
-                file.Close();
+                using (System.IO.FileStream file = System.IO.File.Open(gameDataUrl, System.IO.FileMode.Open))
+                {
+                    gameData = (GameData)bf.Deserialize(file);
+                }
 
             }
             catch (System.Exception e)
@@ -140,9 +142,10 @@ public class Data
             try
             {
                 System.Runtime.Serialization.Formatters.Binary.BinaryFormatter bf = new System.Runtime.Serialization.Formatters.Binary.BinaryFormatter();
-                System.IO.FileStream file = System.IO.File.Open(playerDataUrl, System.IO.FileMode.Open);
-                playerData = (PlayerData)bf.Deserialize(file);
-                file.Close();
+                using (System.IO.FileStream file = System.IO.File.Open(playerDataUrl, System.IO.FileMode.Open))
+                {
+                    playerData = (PlayerData)bf.Deserialize(file);
+                }
                 Debug.Log("PLAYER DATA LOADED");
             }
             catch (System.Exception e)
@@ -212,9 +215,10 @@ public class Data
             gameInfo.consciousness = PlayerData.deserialize(playerData).OuterXml;
 
             var bf = new System.Runtime.Serialization.Formatters.Binary.BinaryFormatter();
-            var file = System.IO.File.Create(gameInfoUrl);
-            bf.Serialize(file, gameInfo);
-            file.Close();
+            using (var file = System.IO.File.Create(gameInfoUrl))
+            {
+                bf.Serialize(file, gameInfo);
+            }
             Debug.Log("GAME INFO SAVED");
 
         }
@@ -234,9 +238,10 @@ public class Data
         try
         {
             var bf = new System.Runtime.Serialization.Formatters.Binary.BinaryFormatter();
-            var file = System.IO.File.Create(gameDataUrl);
-            bf.Serialize(file, gameData);
-            file.Close();
+            using (var file = System.IO.File.Create(gameDataUrl))
+            {
+                bf.Serialize(file, gameData);
+            }
             Debug.Log("GAME DATA SAVED!");
         }
         catch (System.Exception)
@@ -257,9 +262,10 @@ public class Data
             SaveGameInfo();
 
             var bf = new System.Runtime.Serialization.Formatters.Binary.BinaryFormatter();
-            var file = System.IO.File.Create(playerDataUrl);
-            bf.Serialize(file, playerData);
-            file.Close();
+            using (var file = System.IO.File.Create(playerDataUrl))
+            {
+                bf.Serialize(file, playerData);
+            }
             Debug.Log("PLAYER DATA SAVED!");
 
         }

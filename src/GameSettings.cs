@@ -24,27 +24,27 @@ public class GameSettings
 
         if (xml.Attributes["goldenSmightyValue"] != null)
         {
-            gameSettings.goldenSmightyValue = System.Convert.ToInt16(xml.Attributes["goldenSmightyValue"].Value);
+            gameSettings.goldenSmightyValue = System.Convert.ToInt32(xml.Attributes["goldenSmightyValue"].Value);
         }
 
         if (xml.Attributes["smightyValue"] != null)
         {
-            gameSettings.smightyValue = System.Convert.ToInt16(xml.Attributes["smightyValue"].Value);
+            gameSettings.smightyValue = System.Convert.ToInt32(xml.Attributes["smightyValue"].Value);
         }
 
         if (xml.Attributes["bonusMultiplier"] != null)
         {
-            gameSettings.bonusMultiplier = System.Convert.ToInt16(xml.Attributes["bonusMultiplier"].Value);
+            gameSettings.bonusMultiplier = System.Convert.ToInt32(xml.Attributes["bonusMultiplier"].Value);
         }
 
         if (xml.Attributes["bonusDuration"] != null)
         {
-            gameSettings.bonusDuration = System.Convert.ToInt16(xml.Attributes["bonusDuration"].Value);
+            gameSettings.bonusDuration = System.Convert.ToInt32(xml.Attributes["bonusDuration"].Value);
         }
 
         if (xml.Attributes["adPerRounds"] != null)
         {
-            gameSettings.adPerRounds = System.Convert.ToInt16(xml.Attributes["adPerRounds"].Value);
+            gameSettings.adPerRounds = System.Convert.ToInt32(xml.Attributes["adPerRounds"].Value);
         }
 
         XmlNodeList xmlSpawningRules = xml.SelectNodes("spawningRules/rule");

@@ -81,22 +81,22 @@ public class PlayerData
 
         if (playerData.Attributes["adsCounter"] != null)
         {
-            userData.adsCounter = System.Convert.ToInt16(playerData.Attributes["adsCounter"].Value);
+            userData.adsCounter = System.Convert.ToInt32(playerData.Attributes["adsCounter"].Value);
         }
 
         if (playerData.Attributes["score"] != null)
         {
-            userData.score = System.Convert.ToInt16(playerData.Attributes["score"].Value);
+            userData.score = System.Convert.ToInt32(playerData.Attributes["score"].Value);
         }
 
                 if (playerData.Attributes["highScore"] != null)
         {
-            userData.highScore = System.Convert.ToInt16(playerData.Attributes["highScore"].Value);
+            userData.highScore = System.Convert.ToInt32(playerData.Attributes["highScore"].Value);
         }
 
         if (playerData.Attributes["lives"] != null)
         {
-            userData.lives = System.Convert.ToInt16(playerData.Attributes["lives"].Value);
+            userData.lives = System.Convert.ToInt32(playerData.Attributes["lives"].Value);
         }
 
         if (playerData["language"] != null)

@@ -1,4 +1,5 @@
 using System;
+using System.Globalization;
 using System.Xml;
 
 [System.Serializable]
@@ -32,82 +33,82 @@ public class SpawningRules
 
         if (xml.Attributes["stackMinSize"] != null)
         {
-            rule.stackMinSize = System.Convert.ToInt16(xml.Attributes["stackMinSize"].Value);
+            rule.stackMinSize = System.Convert.ToInt32(xml.Attributes["stackMinSize"].Value);
         }
 
         if (xml.Attributes["stackMaxSize"] != null)
         {
-            rule.stackMaxSize = System.Convert.ToInt16(xml.Attributes["stackMaxSize"].Value);
+            rule.stackMaxSize = System.Convert.ToInt32(xml.Attributes["stackMaxSize"].Value);
         }
 
         if (xml.Attributes["spawnSpeedMin"] != null)
         {
-            rule.spawnSpeedMin = System.Convert.ToSingle(xml.Attributes["spawnSpeedMin"].Value);
+            rule.spawnSpeedMin = System.Convert.ToSingle(xml.Attributes["spawnSpeedMin"].Value, CultureInfo.InvariantCulture);
         }
 
         if (xml.Attributes["spawnSpeedMax"] != null)
         {
-            rule.spawnSpeedMax = System.Convert.ToSingle(xml.Attributes["spawnSpeedMax"].Value);
+            rule.spawnSpeedMax = System.Convert.ToSingle(xml.Attributes["spawnSpeedMax"].Value, CultureInfo.InvariantCulture);
         }
 
         if (xml.Attributes["gravityMin"] != null)
         {
-            rule.gravityMin = System.Convert.ToSingle(xml.Attributes["gravityMin"].Value);
+            rule.gravityMin = System.Convert.ToSingle(xml.Attributes["gravityMin"].Value, CultureInfo.InvariantCulture);
         }
 
         if (xml.Attributes["gravityMax"] != null)
         {
-            rule.gravityMax = System.Convert.ToSingle(xml.Attributes["gravityMax"].Value);
+            rule.gravityMax = System.Convert.ToSingle(xml.Attributes["gravityMax"].Value, CultureInfo.InvariantCulture);
         }
 
         if (xml.Attributes["spawnFreezeMin"] != null)
         {
-            rule.spawnFreezeMin = System.Convert.ToInt16(xml.Attributes["spawnFreezeMin"].Value);
+            rule.spawnFreezeMin = System.Convert.ToInt32(xml.Attributes["spawnFreezeMin"].Value);
         }
 
         if (xml.Attributes["spawnFreezeMax"] != null)
         {
-            rule.spawnFreezeMax = System.Convert.ToInt16(xml.Attributes["spawnFreezeMax"].Value);
+            rule.spawnFreezeMax = System.Convert.ToInt32(xml.Attributes["spawnFreezeMax"].Value);
         }
 
         if (xml.Attributes["spawnKillMin"] != null)
         {
-            rule.spawnKillMin = System.Convert.ToInt16(xml.Attributes["spawnKillMin"].Value);
+            rule.spawnKillMin = System.Convert.ToInt32(xml.Attributes["spawnKillMin"].Value);
         }
 
         if (xml.Attributes["spawnKillMax"] != null)
         {
-            rule.spawnKillMax = System.Convert.ToInt16(xml.Attributes["spawnKillMax"].Value);
+            rule.spawnKillMax = System.Convert.ToInt32(xml.Attributes["spawnKillMax"].Value);
         }
 
         if (xml.Attributes["spawnKillQuantityMin"] != null)
         {
-            rule.spawnKillQuantityMin = System.Convert.ToInt16(xml.Attributes["spawnKillQuantityMin"].Value);
+            rule.spawnKillQuantityMin = System.Convert.ToInt32(xml.Attributes["spawnKillQuantityMin"].Value);
         }
 
         if (xml.Attributes["spawnKillQuantityMax"] != null)
         {
-            rule.spawnKillQuantityMax = System.Convert.ToInt16(xml.Attributes["spawnKillQuantityMax"].Value);
+            rule.spawnKillQuantityMax = System.Convert.ToInt32(xml.Attributes["spawnKillQuantityMax"].Value);
         }
 
         if (xml.Attributes["killGravityMin"] != null)
         {
-            rule.killGravityMin = System.Convert.ToSingle(xml.Attributes["killGravityMin"].Value);
+            rule.killGravityMin = System.Convert.ToSingle(xml.Attributes["killGravityMin"].Value, CultureInfo.InvariantCulture);
         }
 
         if (xml.Attributes["killGravityMax"] != null)
         {
-            rule.killGravityMax = System.Convert.ToSingle(xml.Attributes["killGravityMax"].Value);
+            rule.killGravityMax = System.Convert.ToSingle(xml.Attributes["killGravityMax"].Value, CultureInfo.InvariantCulture);
         }
 
         if (xml.Attributes["goldenSmightyMin"] != null)
         {
-            rule.goldenSmightyMin = System.Convert.ToInt16(xml.Attributes["goldenSmightyMin"].Value);
+            rule.goldenSmightyMin = System.Convert.ToInt32(xml.Attributes["goldenSmightyMin"].Value);
         }
 
         if (xml.Attributes["goldenSmightyMax"] != null)
         {
-            rule.goldenSmightyMax = System.Convert.ToInt16(xml.Attributes["goldenSmightyMax"].Value);
+            rule.goldenSmightyMax = System.Convert.ToInt32(xml.Attributes["goldenSmightyMax"].Value);
         }
 
         return rule;
@@ -127,19 +128,19 @@ public class SpawningRules
         rule_xml.Attributes.Append(stackMaxSize_xml);
 
         XmlAttribute spawnSpeedMin_xml = xml.CreateAttribute("spawnSpeedMin");
-        spawnSpeedMin_xml.Value = rule.spawnSpeedMin.ToString();
+        spawnSpeedMin_xml.Value = rule.spawnSpeedMin.ToString(CultureInfo.InvariantCulture);
         rule_xml.Attributes.Append(spawnSpeedMin_xml);
 
         XmlAttribute spawnSpeedMax_xml = xml.CreateAttribute("spawnSpeedMax");
-        spawnSpeedMax_xml.Value = rule.spawnSpeedMax.ToString();
+        spawnSpeedMax_xml.Value = rule.spawnSpeedMax.ToString(CultureInfo.InvariantCulture);
         rule_xml.Attributes.Append(spawnSpeedMax_xml);
 
         XmlAttribute gravityMin_xml = xml.CreateAttribute("gravityMin");
-        gravityMin_xml.Value = rule.gravityMin.ToString();
+        gravityMin_xml.Value = rule.gravityMin.ToString(CultureInfo.InvariantCulture);
         rule_xml.Attributes.Append(gravityMin_xml);
 
         XmlAttribute gravityMax_xml = xml.CreateAttribute("gravityMax");
-        gravityMax_xml.Value = rule.gravityMax.ToString();
+        gravityMax_xml.Value = rule.gravityMax.ToString(CultureInfo.InvariantCulture);
         rule_xml.Attributes.Append(gravityMax_xml);
 
         XmlAttribute spawnFreezeMin_xml = xml.CreateAttribute("spawnFreezeMin");
@@ -167,11 +168,11 @@ public class SpawningRules
         rule_xml.Attributes.Append(spawnKillQuantityMax_xml);
 
         XmlAttribute killGravityMin_xml = xml.CreateAttribute("killGravityMin");
-        killGravityMin_xml.Value = rule.killGravityMin.ToString();
+        killGravityMin_xml.Value = rule.killGravityMin.ToString(CultureInfo.InvariantCulture);
         rule_xml.Attributes.Append(killGravityMin_xml);
 
         XmlAttribute killGravityMax_xml = xml.CreateAttribute("killGravityMax");
-        killGravityMax_xml.Value = rule.killGravityMax.ToString();
+        killGravityMax_xml.Value = rule.killGravityMax.ToString(CultureInfo.InvariantCulture);
         rule_xml.Attributes.Append(killGravityMax_xml);
 
         XmlAttribute goldenSmightyMin_xml = xml.CreateAttribute("goldenSmightyMin");

@@ -1,4 +1,5 @@
 using System.IO;
+using System.Linq;
 using Mitatro;
 using UnityEngine;
 using UnityEngine.SceneManagement;
@@ -88,6 +89,8 @@ public class BootTests : GameTest
 		Boot();
 
 		Data data = Data.getInstance();
+		// The unreadable file was closed (/proc/self/fd lists the files the process holds open).
+		Assert.DoesNotContain(Path.Combine(DataFolder, file), Directory.GetFiles("/proc/self/fd").Select(fd => new FileInfo(fd).LinkTarget));
 		Assert.Equal(77, data.playerData.highScore);
 		Assert.Equal(2, data.gameData.themes.Length);
 		Assert.Equal("Landing", SceneManager.GetActiveScene().name);

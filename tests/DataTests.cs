@@ -38,7 +38,7 @@ public class DataTests : GameTest
 	[Fact]
 	public void PlayerDataGoesToXmlAndBack()
 	{
-		PlayerData player = new PlayerData { score = 120, highScore = 300, lives = 2, useAccelerometer = true, showAds = false };
+		PlayerData player = new PlayerData { score = 120, highScore = 40000, adsCounter = 33000, lives = 2, useAccelerometer = true, showAds = false };
 		player.currentLanguage = new Language { code = "de", name = "German", description = "Deutsch" };
 		player.smighties = new List<int> { 1, 1, 2 };
 		player.themes.Add(new PlayerTheme { id = 2, purchased = true, selsected = true });

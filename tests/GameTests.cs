@@ -1,7 +1,9 @@
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 using System.IO;
 using System.Linq;
+using System.Xml;
 using Mitatro;
 using TMPro;
 using UnityEngine;
@@ -329,6 +331,26 @@ public class GameTests : GameTest
 		Frames(rules.spawnSpeedMax * (2 * rules.spawnFreezeMax + 2));
 		Assert.All(gravity, g => Assert.InRange(g, rules.gravityMin, rules.gravityMax));
 		Assert.InRange(ice[1] - ice[0], rules.spawnFreezeMin + 1, rules.spawnFreezeMax);
+	}
+
+	[Fact]
+	public void TheRulesReadTheSameOnACommaDecimalDevice()
+	{
+		XmlDocument xml = new XmlDocument();
+		xml.LoadXml("<rule spawnSpeedMin=\"1.6\" gravityMax=\"0.35\"/>");
+		CultureInfo was = CultureInfo.CurrentCulture;
+		CultureInfo.CurrentCulture = new CultureInfo("de-DE");
+		try
+		{
+			SpawningRules rule = SpawningRules.serialize(xml.DocumentElement);
+			Assert.Equal(1.6f, rule.spawnSpeedMin);
+			Assert.Equal(0.35f, rule.gravityMax);
+			Assert.Equal("1.6", SpawningRules.deserialize(rule).Attributes["spawnSpeedMin"].Value);
+		}
+		finally
+		{
+			CultureInfo.CurrentCulture = was;
+		}
 	}
 
 	[Fact]
