@@ -95,7 +95,7 @@ public class AssetsPreloader : MonoBehaviour
     }
     public IEnumerator _preloadSmighty(Smighty smighty, SmightyLoaded loadedHandler)
     {
-        string prefix = Application.streamingAssetsPath + "/";
+        string prefix = (Application.streamingAssetsPath.Contains("://") ? "" : "file://") + Application.streamingAssetsPath + "/";
         for (int i = 0; i < smighty.character.Length; i++)
         {
             WWW loader = new WWW(prefix + smighty.character[i].url);
@@ -136,7 +136,7 @@ public class AssetsPreloader : MonoBehaviour
         {
             if(!IsSmightyLoaded(smighties[j]))
             {
-                string prefix = Application.streamingAssetsPath + "/";
+                string prefix = (Application.streamingAssetsPath.Contains("://") ? "" : "file://") + Application.streamingAssetsPath + "/";
                 for (int i = 0; i < smighties[j].character.Length; i++)
                 {
                     WWW loader = new WWW(prefix + smighties[j].character[i].url);
@@ -195,7 +195,7 @@ public class AssetsPreloader : MonoBehaviour
     {
         if(!IsThemeLoaded(theme))
         {
-            string prefix = Application.streamingAssetsPath + "/Assets/Themes/";
+            string prefix = (Application.streamingAssetsPath.Contains("://") ? "" : "file://") + Application.streamingAssetsPath + "/Assets/Themes/";
             
             WWW loader = new WWW(prefix + theme.background);
             while (!loader.isDone)
@@ -285,7 +285,7 @@ public class AssetsPreloader : MonoBehaviour
         if (theme.footerSprite == null)
             return false;
         
-        if (theme.thumb == null)
+        if (theme.thumbSprite == null)
             return false;
         
         for (int i = 0; i < theme.objects.Length; i++)

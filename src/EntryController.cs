@@ -21,7 +21,8 @@ public class EntryController : MonoBehaviour {
 	
 	private void Awake () {
 		Application.targetFrameRate = 60;
-		this.gameConfigUrl = Application.streamingAssetsPath + "/config.xml";
+		// WWW needs a URL: Android's path is one, iOS's and the desktop's are plain paths.
+		this.gameConfigUrl = (Application.streamingAssetsPath.Contains("://") ? "" : "file://") + Application.streamingAssetsPath + "/config.xml";
 
 		Advertisement.Initialize ("YOUR_UNITY_ADS_GAME_ID", false);
 	}
@@ -45,6 +46,10 @@ public class EntryController : MonoBehaviour {
 		Data.OnNotInitialized += OnFirstRun;
 		Data.OnRebuildGameData += OnRebuildGameData;
 		Data.OnRebuildPlayerData += OnRebuildPlayerData;
+	}
+
+	private void OnDestroy(){
+		this.RemoveEventListeners ();
 	}
 
 	private void RemoveEventListeners(){
@@ -206,7 +211,7 @@ public class EntryController : MonoBehaviour {
 
 	private void OnSmightiesLoaded(Smighty[] smighties){
 
-		AssetsPreloader.Instance.preloadTheme(this.data.gameData.themes[0], this.OnThemeLoaded);
+		AssetsPreloader.Instance.preloadTheme(this.data.GetSelectedTheme(), this.OnThemeLoaded);
 	}
 
 	private void OnThemeLoaded(Theme theme){

@@ -148,7 +148,7 @@ public class ThemesScreen : MonoBehaviour {
 			renderer.Draw ();
 			
 			for (int i = 0; i < ThemeItems.Length; i++) {
-				if(ThemeItems[i] != renderer) {
+				if(ThemeItems[i] != renderer && ThemeItems[i].Theme != null) {
 					if (ThemeItems[i].Theme.selsected) {
 						ThemeItems[i].Theme.selsected = false;
 						ThemeItems[i].Draw ();

@@ -256,6 +256,11 @@ public class MenuTests : GameTest
 	{
 		AndroidInAppPurchaseManager.Instance.Inventory.Purchases.Add(new GooglePurchaseTemplate { SKU = "theme_space" });
 		Boot();
+		// A spare slot that no player theme fills.
+		GameObject spare = new GameObject("Spare");
+		spare.SetActive(false);
+		Array.Resize(ref Landing.Themes.ThemeItems, 3);
+		Landing.Themes.ThemeItems[2] = spare.AddComponent<ThemeItemRenderer>();
 		Click("ThemeButton");
 		Click("ThemeItem2/SelectionButton");
 
