@@ -38,6 +38,12 @@ public class AssetsPreloader : MonoBehaviour
 		DontDestroyOnLoad(gameObject);
 	}
     #endregion
+
+    // WWW needs a URL: Android's streaming assets path is one, iOS's and the desktop's are plain paths.
+    public static string StreamingAssetsUrl
+    {
+        get { return (Application.streamingAssetsPath.Contains("://") ? "" : "file://") + Application.streamingAssetsPath; }
+    }
     
     #region PRELOAD ASSETS
 	/// <summary>
@@ -95,7 +101,7 @@ public class AssetsPreloader : MonoBehaviour
     }
     public IEnumerator _preloadSmighty(Smighty smighty, SmightyLoaded loadedHandler)
     {
-        string prefix = (Application.streamingAssetsPath.Contains("://") ? "" : "file://") + Application.streamingAssetsPath + "/";
+        string prefix = StreamingAssetsUrl + "/";
         for (int i = 0; i < smighty.character.Length; i++)
         {
             WWW loader = new WWW(prefix + smighty.character[i].url);
@@ -136,7 +142,7 @@ public class AssetsPreloader : MonoBehaviour
         {
             if(!IsSmightyLoaded(smighties[j]))
             {
-                string prefix = (Application.streamingAssetsPath.Contains("://") ? "" : "file://") + Application.streamingAssetsPath + "/";
+                string prefix = StreamingAssetsUrl + "/";
                 for (int i = 0; i < smighties[j].character.Length; i++)
                 {
                     WWW loader = new WWW(prefix + smighties[j].character[i].url);
@@ -195,7 +201,7 @@ public class AssetsPreloader : MonoBehaviour
     {
         if(!IsThemeLoaded(theme))
         {
-            string prefix = (Application.streamingAssetsPath.Contains("://") ? "" : "file://") + Application.streamingAssetsPath + "/Assets/Themes/";
+            string prefix = StreamingAssetsUrl + "/Assets/Themes/";
             
             WWW loader = new WWW(prefix + theme.background);
             while (!loader.isDone)

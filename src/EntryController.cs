@@ -21,8 +21,7 @@ public class EntryController : MonoBehaviour {
 	
 	private void Awake () {
 		Application.targetFrameRate = 60;
-		// WWW needs a URL: Android's path is one, iOS's and the desktop's are plain paths.
-		this.gameConfigUrl = (Application.streamingAssetsPath.Contains("://") ? "" : "file://") + Application.streamingAssetsPath + "/config.xml";
+		this.gameConfigUrl = AssetsPreloader.StreamingAssetsUrl + "/config.xml";
 
 		Advertisement.Initialize ("YOUR_UNITY_ADS_GAME_ID", false);
 	}
