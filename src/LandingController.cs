@@ -352,6 +352,4 @@ public class LandingController : MonoBehaviour {
 		RemoveEventListeners ();
 		data = null;
 	}
-
-	private static QuitGameDialogue.DiaspatchEvent ep;
 }

@@ -77,8 +77,6 @@ public class ObjectsCollider : MonoBehaviour {
 
                 //Calculate absolute bound position
 
-                float yObjectAbsBound = objectsCollider.transform.localPosition.y + objectsCollider.GetComponent<BoxCollider2D>().bounds.size.y / 2f + GetComponent<BoxCollider2D>().bounds.size.y / 2f;
-
                 float xObjectAbsDifference = Mathf.Abs(objectsCollider.transform.localPosition.x - transform.localPosition.x);
 
                 if (ObjectsColliderType == ColliderType.FREEZE)

@@ -4,8 +4,7 @@ public static class RectTransformExtension
 {
 	public static Vector2 GetSizeInWorldUnits(this RectTransform rt)
 	{
-		Vector2 result;
-		result = new Vector2();
+		Vector2 result = new Vector2();
 		Vector3[] worldCorners = new Vector3[4];
 		rt.GetWorldCorners(worldCorners);
 		if (worldCorners[0].x < 0f && worldCorners[3].x < 0f)
@@ -39,24 +38,22 @@ public static class RectTransformExtension
 
 	public static float GetMinTopOffScreenPosition(this RectTransform rt, Camera camera)
 	{
-		float result = 0f;
 		Bounds bounds = camera.OrthographicBounds ();
 
 		Vector2 unitsSize = rt.GetSizeInWorldUnits ();
 
-		result = (bounds.size.y / 2) + (unitsSize.y * rt.pivot.y);
+		float result = (bounds.size.y / 2) + (unitsSize.y * rt.pivot.y);
 
 		return result;
 	}
 
 	public static float GetMinBottomOffScreenPosition(this RectTransform rt, Camera camera)
 	{
-		float result = 0f;
 		Bounds bounds = camera.OrthographicBounds ();
 
 		Vector2 unitsSize = rt.GetSizeInWorldUnits ();
 
-		result = (-bounds.size.y / 2) - (unitsSize.y * (1 - rt.pivot.y));
+		float result = (-bounds.size.y / 2) - (unitsSize.y * (1 - rt.pivot.y));
 
 		return result;
 	}

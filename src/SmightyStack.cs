@@ -135,18 +135,16 @@ public class SmightyStack : MonoBehaviour {
 	/// </summary>
 	private void OnSmightyConnected(SmightyCharacterCollider smighty) {
 		try {
-			int i = 0;
-
 			this.SmightyColliders.Add(smighty);
 
 			this.UpdateStackHolderPosition();
 
 			if (this.SmightyColliders.Count > StackHeight) {				
-				this.SmightyColliders[i].gameObject.GetComponent<BoxCollider2D>().enabled = false;
-				this.SmightyColliders[i].LeftMotor.enabled = false;
-				this.SmightyColliders[i].RightMotor.enabled = false;
-				this.SmightyColliders[i].Destroy();
-				this.SmightyColliders.RemoveAt(i);
+				this.SmightyColliders[0].gameObject.GetComponent<BoxCollider2D>().enabled = false;
+				this.SmightyColliders[0].LeftMotor.enabled = false;
+				this.SmightyColliders[0].RightMotor.enabled = false;
+				this.SmightyColliders[0].Destroy();
+				this.SmightyColliders.RemoveAt(0);
 				this.SmightyColliders[0].ConnectCollider(this.StackHolder);	
 			}
 
@@ -255,7 +253,6 @@ public class SmightyStack : MonoBehaviour {
 
 	private IEnumerator Kill() {
 	
-		Rigidbody2D StackHolderRB = this.StackHolder.GetComponent<Rigidbody2D>();
 		this.StackHolder.UpdateInput = false;
 		// Removes from the top, at most KillForce and never more than are present.
 		int maxKill = Mathf.Min(KillForce, this.SmightyCharacterColliders.Count);

@@ -43,7 +43,6 @@ public class SmightyStackPlateCollider : ObjectsCollider {
 		float move = Input.acceleration.x * Time.smoothDeltaTime * 20;
 		if (transform.position.x + move > -maxPos) {
 			if (transform.position.x + move < maxPos) {
-				Vector3 position = new Vector3(transform.position.x + move, transform.position.y, transform.position.z);
 				this.transform.Translate(move, 0, 0);
 			}
 		}

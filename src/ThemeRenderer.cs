@@ -82,8 +82,6 @@ public class ThemeRenderer : MonoBehaviour
 
             ThemeObjectRenderer.Alignment currentAlignment = ThemeObjectRenderer.Alignment.LEFT;
 
-            int currentObject = 0;
-
             for (int i = 0; i < 10; i++)
             {
                 GameObject themeObjectHolder = Instantiate(Resources.Load<GameObject>("ThemeObjectRenderer"));
@@ -105,9 +103,6 @@ public class ThemeRenderer : MonoBehaviour
                 themeObjects.Add(themeObject);
 
                 currentAlignment = currentAlignment == ThemeObjectRenderer.Alignment.LEFT ? ThemeObjectRenderer.Alignment.RIGHT : ThemeObjectRenderer.Alignment.LEFT;
-                currentObject++;
-                if (currentObject >= themeData.objects.Length)
-                    currentObject = 0;
             }
         }
         catch(System.Exception ex)

@@ -195,7 +195,6 @@ namespace Mitatro
 			// With no view placed, rows are filled forward from the first visible one.
 			if (this.renderersStack.Count == 0) this.scrollingDirection = EScrollingDirection.Forward;
 			int index = GetRendererDrawingIndex();
-			List<IListViewRenderer> renderersDoted = new List<IListViewRenderer>();
 			// Iterates over a copy because views are removed from the cache inside the loop.
 			IListViewRenderer[] renderersCache = this.renderersCache.ToArray();
 

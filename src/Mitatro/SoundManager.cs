@@ -15,11 +15,10 @@ namespace Mitatro
     private List<AudioFile> AudioFiles;
     private Dictionary<ESoundChannel, AudioChannel> AudioChannels;
 
-    private delegate void FadeComplete(AudioFile audioFile);
     /// <summary>
     /// Fades take a callback of this shape; it runs once the target volume is reached.
     /// </summary>
-    private static FadeComplete em;
+    private delegate void FadeComplete(AudioFile audioFile);
 
     /// <summary>
     /// Ids start at 1 and only grow, so the 0 that Play returns on failure never matches a real
