@@ -37,7 +37,7 @@ public class GameController : MonoBehaviour
 	}
 	private void ThemeReady(Theme themeData)
 	{
-		GameObject themeTemplate = Instantiate(Resources.Load<GameObject>("ThemeTemplate")) as GameObject;
+		GameObject themeTemplate = Instantiate(Resources.Load<GameObject>("ThemeTemplate"));
 		Theme = themeTemplate.GetComponent<ThemeRenderer>();
 		Theme.ThemeData = themeData;
 
@@ -87,7 +87,7 @@ public class GameController : MonoBehaviour
 	}
 	private void OnAdComplete(ShowResult resul)
 	{
-		GameObject RemoveAdsDialogueTemplate = Instantiate(Resources.Load<GameObject>("RemoveAdsDialogue")) as GameObject;
+		GameObject RemoveAdsDialogueTemplate = Instantiate(Resources.Load<GameObject>("RemoveAdsDialogue"));
 
 		RemoveAdsDialogue RemoveAdsDialogue = RemoveAdsDialogueTemplate.GetComponent<RemoveAdsDialogue>();
 		RemoveAdsDialogue.ModalDialogueController = ModalDialogueController.instance;
@@ -270,7 +270,7 @@ public class GameController : MonoBehaviour
 				StartGame();
 			else
 			{
-				GameObject tutorial = (data.playerData.useAccelerometer) ? Instantiate(Resources.Load<GameObject>("TiltTutorial")) as GameObject : Instantiate(Resources.Load<GameObject>("TouchTutorial")) as GameObject;
+				GameObject tutorial = (data.playerData.useAccelerometer) ? Instantiate(Resources.Load<GameObject>("TiltTutorial")) : Instantiate(Resources.Load<GameObject>("TouchTutorial"));
 
 				Stack.StackHolder.UpdateInput = true;
 				yield return new WaitForSeconds(1f);
@@ -431,7 +431,7 @@ public class GameController : MonoBehaviour
 	}
 	private void OnSmightyAdded(SmightyCharacterCollider smighty)
 	{
-		GameObject scoreParticle = Instantiate(Resources.Load<GameObject>("ScoreParticle")) as GameObject;
+		GameObject scoreParticle = Instantiate(Resources.Load<GameObject>("ScoreParticle"));
 		scoreParticle.transform.SetParent(UICanvas.transform, false);
 		scoreParticle.transform.position = new Vector3(smighty.transform.position.x, smighty.transform.position.y, smighty.transform.position.z);
 
@@ -510,9 +510,9 @@ public class GameController : MonoBehaviour
 	{
 		try
 		{
-			stackAttackText = Instantiate(Resources.Load<GameObject>("StackAttackHeader")) as GameObject;
+			stackAttackText = Instantiate(Resources.Load<GameObject>("StackAttackHeader"));
 			stackAttackText.transform.SetParent(UICanvas.transform, false);
-			stackAttackEffects = Instantiate(Resources.Load<GameObject>("StackAttackParticleEffect")) as GameObject;
+			stackAttackEffects = Instantiate(Resources.Load<GameObject>("StackAttackParticleEffect"));
 			attack = true;
 			Spawner.SpawnGoldenSmighty = false;
 			stackAttackTimer = StartCoroutine(Timer(1, UpdataStackAttackCounter));
@@ -599,7 +599,7 @@ public class GameController : MonoBehaviour
 	private void OnPauseGame()
 	{
 		PauseGame(true);
-		GameObject GamePauseDialogueTemplate = Instantiate(Resources.Load<GameObject>("GamePauseDialogue")) as GameObject;
+		GameObject GamePauseDialogueTemplate = Instantiate(Resources.Load<GameObject>("GamePauseDialogue"));
 
 		GamePauseDialogue GamePauseDialogue = GamePauseDialogueTemplate.GetComponent<GamePauseDialogue>();
 		GamePauseDialogue.ModalDialogueController = ModalDialogueController.instance;
@@ -729,7 +729,7 @@ public class GameController : MonoBehaviour
 		try
 		{
 			PauseGame(true);
-			GameOverDialogueTemplate = (Advertisement.IsReady("rewardedVideo") && Application.internetReachability != NetworkReachability.NotReachable && !data.playerData.rewarded) ? Instantiate(Resources.Load<GameObject>("GameOverDialogueOnline")) as GameObject : Instantiate(Resources.Load<GameObject>("GameOverDialogueOffline")) as GameObject;
+			GameOverDialogueTemplate = (Advertisement.IsReady("rewardedVideo") && Application.internetReachability != NetworkReachability.NotReachable && !data.playerData.rewarded) ? Instantiate(Resources.Load<GameObject>("GameOverDialogueOnline")) : Instantiate(Resources.Load<GameObject>("GameOverDialogueOffline"));
 
 			GameOverDialogue GameOverDialogue = GameOverDialogueTemplate.GetComponent<GameOverDialogue>();
 			GameOverDialogue.ModalDialogueController = ModalDialogueController.instance;

@@ -100,7 +100,7 @@ public class SmightySpawner : MonoBehaviour
             if (SpawnSmighties)
             {
                 List<Smighty> SmightiesAvailable = Data.getInstance().GetSmightiesByThemeId(data.GetSelectedTheme().id);
-                SpawnSmighty(SmightiesAvailable[Mathf.RoundToInt(UnityEngine.Random.Range(0, SmightiesAvailable.Count))]);
+                SpawnSmighty(SmightiesAvailable[UnityEngine.Random.Range(0, SmightiesAvailable.Count)]);
             }
 
             if (AutoSpawning)

@@ -109,7 +109,7 @@ public class ThemeItemRenderer : MonoBehaviour
 
                 if (IAPManager.Instance.IsInitialized)
                 {
-                    Price.text = IAPManager.Instance.GetProductPrice(dataTheme.productId); ;
+                    Price.text = IAPManager.Instance.GetProductPrice(dataTheme.productId);
                     Image img = BuyButton.GetComponent<Image>();
                     img.sprite = Resources.Load<Sprite>("BTN_Green");
                     Background.LoadAsset(unselectedBackground);

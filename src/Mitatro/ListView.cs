@@ -115,7 +115,7 @@ namespace Mitatro
 			{
 				// itemRenderer is a Resources path. The prefab root must carry an
 				// IListViewRenderer component.
-				GameObject renderer = Instantiate((GameObject)Resources.Load(this.itemRenderer)) as GameObject;
+				GameObject renderer = Instantiate((GameObject)Resources.Load(this.itemRenderer));
 				RectTransform rendererTransform = renderer.transform as RectTransform;
 				rendererTransform.SetParent(this.container, false);
 				IListViewRenderer rendererInstance = renderer.GetComponent<IListViewRenderer>();
