@@ -38,9 +38,9 @@ public class Product
         id_xml.Value = product.id;
         product_xml.Attributes.Append(id_xml);
 
-        XmlAttribute themeId_xml = xml.CreateAttribute("type");
-        themeId_xml.Value = product.type.ToString();
-        product_xml.Attributes.Append(themeId_xml);
+        XmlAttribute type_xml = xml.CreateAttribute("type");
+        type_xml.Value = product.type.ToString();
+        product_xml.Attributes.Append(type_xml);
 
         return product_xml;
     }
