@@ -9,7 +9,7 @@ using UnityEngine.UI;
 using Xunit;
 using Object = UnityEngine.Object;
 
-// Job 17: the small behaviours and helpers.
+// The small behaviours and helpers.
 public class BehaviourTests : GameTest
 {
 	// An inactive object with the given components: set its fields, then activate it (Awake runs then).

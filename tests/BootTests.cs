@@ -5,7 +5,7 @@ using UnityEngine;
 using UnityEngine.SceneManagement;
 using Xunit;
 
-// Jobs 1 and 2: the boot through the Entry scene to the main menu, on a first and on later runs.
+// The boot through the Entry scene to the main menu, on a first and on later runs.
 public class BootTests : GameTest
 {
 	[Fact]

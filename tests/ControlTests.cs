@@ -17,7 +17,7 @@ public class ListRow : MonoBehaviour, IListViewRenderer
 	public object ListItemData { get; set; }
 }
 
-// Job 16: the library controls, each built as a scene would hold it.
+// The library controls, each built as a scene would hold it.
 public class ControlTests : GameTest
 {
 	// An inactive object with the given components: set its fields, then activate it (Awake runs then).

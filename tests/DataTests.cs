@@ -4,7 +4,7 @@ using System.Xml;
 using Mitatro;
 using Xunit;
 
-// Job 14: the saved data, each data class to XML and back, and Data's three files.
+// The saved data, each data class to XML and back, and Data's three files.
 public class DataTests : GameTest
 {
 	private static GameData Config()

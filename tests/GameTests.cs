@@ -12,7 +12,7 @@ using UnityEngine.UI;
 using Xunit;
 using Object = UnityEngine.Object;
 
-// Jobs 8 to 13: the Game scene, opened by the main menu's Play button, run by the frame loop.
+// The Game scene, opened by the main menu's Play button, run by the frame loop.
 public class GameTests : GameTest
 {
 	static Data D { get { return Data.getInstance(); } }

@@ -6,7 +6,7 @@ using UnityEngine;
 using Object = UnityEngine.Object;
 using Xunit;
 
-// Jobs 3 to 7: the main menu of the Landing scene, its screens, settings, languages, themes and remove ads.
+// The main menu of the Landing scene, its screens, settings, languages, themes and remove ads.
 public class MenuTests : GameTest
 {
 	static LandingController Landing { get { return Object.FindObjectOfType<LandingController>(); } }

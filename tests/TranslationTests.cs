@@ -3,7 +3,7 @@ using System.Xml;
 using Mitatro;
 using Xunit;
 
-// Job 15: translations by key and language, the #n# line break, a missing key, and the exports.
+// Translations by key and language, the #n# line break, a missing key, and the exports.
 public class TranslationTests : GameTest
 {
 	private static readonly Language English = new Language { code = "en", name = "English", description = "English" };
